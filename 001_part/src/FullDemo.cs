@@ -291,13 +291,12 @@ public class FullDemo : MonoBehaviour {
 	
 	void setUntextured(bool yes) {
 		if (meshes != null) {
+			if(yes && shaderToggled) {
+				LoadTextures();
+			}
 			for(int i = 0; i < meshes.Length; i++) {
 				if(yes) {
 
-					if(shaderToggled) {
-						LoadTextures();
-					}
-					
 					// The fallback textures are only cached while shaderToggled is true, i.e. not
 					// while a fullbright map is on the cube. Empty slots get black diffuse, white
 					// spec, mid-grey gloss and black glow, so restoring later fills every
@@ -598,9 +597,9 @@ public class FullDemo : MonoBehaviour {
 				centeringRect.height = 16;
 				centeringRect.y -= 6;
 				centeringRect.x += 64;
-				// The stored value is inverted on every redraw, so this toggle shows the opposite
-				// of "Sky" in the bottom bar.
-				showSky = !GUI.Toggle(centeringRect, showSky, "Backdrop");
+				// The solid backdrop is the inverse of "Sky" in the bottom bar, so it is displayed
+				// and stored inverted.
+				showSky = !GUI.Toggle(centeringRect, !showSky, "Backdrop");
 				labelRect.y += 16;
 				sliderRect.y += 16;
 				centeringRect.x -= 64;
