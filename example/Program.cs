@@ -135,10 +135,16 @@ public class Example
 				string.Join(", ", slots.Select(s => s + " " + Describe(material.GetTexture(s)))),
 				string.Join(", ", new[] { "_SpecInt", "_EmissionLM" }.Where(material.HasProperty).Select(f => f + " " + material.GetFloat(f).ToString("0.##"))));
 		}
-		output.WriteLine("effects: " + string.Join(", ", effects.Select(name => (Behaviour)mainCamera.GetComponent(name)).Select(e => string.Join(" ", new[] { e.GetType().Name, OnOff(e.enabled) }.Concat(e.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-				.Select(f => f.Name + " " + string.Format("{0:0.###}", f.GetValue(e))))))));
+		output.WriteLine("effects: " + string.Join(", ", effects.Select(name => Effect((Behaviour)mainCamera.GetComponent(name)))));
 		output.WriteLine("wireframe: " + OnOff(Wireframe.showWireframes));
 		output.WriteLine("gui: {0}, sky menu scale {1:0.#####}", OnOff(fullDemo.showGUI), skyMenu.transform.localScale.x);
+	}
+
+	// An effect's name, on or off, and its settings.
+	static string Effect(Behaviour effect)
+	{
+		FieldInfo[] fields = effect.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+		return effect.GetType().Name + " " + OnOff(effect.enabled) + string.Concat(fields.Select(f => string.Format(" {0} {1:0.###}", f.Name, f.GetValue(effect))));
 	}
 
 	static string Describe(Texture texture)
