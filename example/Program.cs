@@ -107,6 +107,8 @@ public class Example
 					break;
 				case "wait": Thread.Sleep((int)numbers[0]); break;
 				case "show": Show(output); break;
+				// Nothing in the scene calls Alert; the texture tool's side reads alert.dat.
+				case "alert": textureLoader.Alert(words[1], string.Join(" ", words.Skip(2))); break;
 				default: output.WriteLine("unknown command: " + line); break;
 			}
 		}

@@ -51,7 +51,7 @@ public class TextureLoaderTests : SceneTest
 	[Fact]
 	public void AlertWritesTheAlertFile()
 	{
-		scene.textureLoader.Alert("Export", "Maps are missing");
+		Play("alert Export Maps are missing");
 		Assert.Equal("Export\nMaps are missing", File.ReadAllText(Path.Combine(root, "script/uiruntime/alert.dat")));
 	}
 }
