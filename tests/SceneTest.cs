@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using StbImageWriteSharp;
@@ -55,6 +56,13 @@ public abstract class SceneTest : IDisposable
 			PlayerLoop.Frame();
 		}
 		Assert.True(done());
+	}
+
+	// Copies from another process, as the texture tool writes. Mono checks file sharing within a
+	// process, so a write from this one could hold the file while a watcher reads it.
+	protected static void Copy(string from, string to)
+	{
+		Process.Start("cp", "\"" + from + "\" \"" + to + "\"").WaitForExit();
 	}
 
 	protected static void Image(string folder, string name, byte r, byte g, byte b, int size)

@@ -29,12 +29,14 @@ public class TextureLoaderTests : SceneTest
 	public void ANewExportReplacesTheMaps_AndAMissingFolderEmptiesThem()
 	{
 		Play("frame");
-		string other = Path.Combine(root, "other");
+		string other = Path.Combine(root, "other"), project = Path.Combine(root, "project.dat");
 		Image(other, "new_d.jpg", 0, 0, 255, 2);
-		File.WriteAllText(listener, other + "\n");
+		File.WriteAllText(project, other + "\n");
+		Copy(project, listener);
 		Until(() => cube.GetTexture("_MainTex") != null && cube.GetTexture("_MainTex").width == 2);
 		Assert.Null(cube.GetTexture("_SpecTex"));
-		File.WriteAllText(listener, Path.Combine(root, "missing") + "\n");
+		File.WriteAllText(project, Path.Combine(root, "missing") + "\n");
+		Copy(project, listener);
 		Until(() => cube.GetTexture("_MainTex") == null);
 		Assert.All(slots, slot => Assert.Null(cube.GetTexture(slot)));
 	}
@@ -43,7 +45,8 @@ public class TextureLoaderTests : SceneTest
 	public void AnEditedMapReloads()
 	{
 		Play("frame");
-		Image(export, "rock_s.jpg", 255, 255, 0, 8);
+		Image(root, "new_s.jpg", 255, 255, 0, 8);
+		Copy(Path.Combine(root, "new_s.jpg"), Path.Combine(export, "rock_s.jpg"));
 		Until(() => cube.GetTexture("_SpecTex").width == 8);
 		Near(1f, Pixel(cube, "_SpecTex").r);
 	}
