@@ -7,9 +7,10 @@ using UnityEngine;
 using Xunit;
 
 // The scene, Sky.activeSky, Wireframe and the input are static, so xunit.runner.json runs the
-// tests one at a time. Each builds the example's scene from an empty one, on a data folder of its own whose export holds
-// small maps: red diffuse, green specular, blue gloss, a normal map with r 0.5 and g 0.2, yellow
-// emission, white alpha and a blue colour map.
+// tests one at a time. Each builds the example's scene from an empty one, on a data folder of its
+// own whose export holds small maps: red diffuse, green specular, blue gloss, a normal map with
+// r 0.5 and g 0.2, yellow emission (named in capitals), white alpha and a blue colour map, beside
+// a white "d_rock.jpg" that no suffix matches.
 public abstract class SceneTest : IDisposable
 {
 	protected readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
