@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: objects, components and the transform.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
