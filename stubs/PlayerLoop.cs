@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		internal static List<GameObject> objects = new List<GameObject>();
 		static HashSet<Component> started = new HashSet<Component>();
-		// File-watcher events start coroutines from another thread, so the list takes a lock.
+		// File-watcher events run on another thread, so the list takes a lock.
 		static List<KeyValuePair<IEnumerator, int>> coroutines = new List<KeyValuePair<IEnumerator, int>>();
 		static int frame;
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 		}
 	}
 
-	// File-watcher events set textures from another thread, so each access takes the lock.
+	// File-watcher events run on another thread, so each access takes the lock.
 	public class Material : Object
 	{
 		public Shader shader;

@@ -33,6 +33,9 @@ public class TextureLoaderTests : SceneTest
 		Image(other, "new_d.jpg", 0, 0, 255, 2);
 		File.WriteAllText(project, other + "\n");
 		Copy(project, listener);
+		// The watcher's thread leaves the material to the next frame.
+		Play("wait 500");
+		Assert.Equal(4, cube.GetTexture("_MainTex").width);
 		Until(() => cube.GetTexture("_MainTex") != null && cube.GetTexture("_MainTex").width == 2);
 		Assert.Null(cube.GetTexture("_SpecTex"));
 		File.WriteAllText(project, Path.Combine(root, "missing") + "\n");

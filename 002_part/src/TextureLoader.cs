@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 
 /**
@@ -35,6 +36,8 @@ public class TextureLoader : MonoBehaviour {
 	private string m_ProjectRoot;
 	private string m_LastProjectPath;
 
+	// Watcher events arrive on a pool thread, so their engine work waits here for Update
+	private ConcurrentQueue<Action> m_MainThreadActions = new ConcurrentQueue<Action>();
 
 	/**
 	 * Initalizes the texture loader listening scripts and listens
@@ -47,6 +50,13 @@ public class TextureLoader : MonoBehaviour {
 
 		//Listens for changes to the text/file defined in getListenerPath
 		ListenForProjectChange();
+	}
+	
+	void Update(){
+		Action action;
+		while(m_MainThreadActions.TryDequeue(out action)){
+			action();
+		}
 	}
 	
 
@@ -68,7 +78,7 @@ public class TextureLoader : MonoBehaviour {
 			// does not trigger a reload.
 			watcher.NotifyFilter = NotifyFilters.Size;
 			watcher.Changed += new FileSystemEventHandler( (sender,e)=>{
-				FindMapPaths(listenFilePath, false);
+				m_MainThreadActions.Enqueue(() => FindMapPaths(listenFilePath, false));
                 ActivateWindow();
 			} );
 		} finally {
@@ -164,8 +174,8 @@ public class TextureLoader : MonoBehaviour {
 			mapWatcher.NotifyFilter = NotifyFilters.Size;
 			mapWatcher.Changed += new FileSystemEventHandler( (sender,e)=>{
 				// The handler captures this file's path and map key. Each later size change of
-				// that file reloads just that one map.
-				StartCoroutine(SetMap(filePath, mapKey, mapName));
+				// that file reloads just that one map, on the main thread.
+				m_MainThreadActions.Enqueue(() => StartCoroutine(SetMap(filePath, mapKey, mapName)));
                 ActivateWindow();
 			} );
 		} finally {
