@@ -112,6 +112,7 @@ public class FullDemo : MonoBehaviour {
 	private FreeCamera freeCamera;
 	
 	private bool showPostEffectsMemory;
+	private bool postEffectsSuspended;
 
 	//mesh0
 	bool showMesh0 = true;
@@ -377,9 +378,11 @@ public class FullDemo : MonoBehaviour {
 		
 		// While any of these keys is held, post effects are suspended and the combined color map
 		// is shown point-filtered. The previous post-effect state is saved so the key-up branch
-		// can restore it. Keys pressed together share a single memory slot.
+		// can restore it. A key pressed while another is held keeps the state the first one saved.
 		if(Input.GetKeyDown(KeyCode.Q) || Input.GetKeyDown(KeyCode.D) || Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.G) || Input.GetKeyDown(KeyCode.B) || Input.GetKeyDown(KeyCode.H)) {
-			 showPostEffectsMemory = showPostEffects;
+			if(!postEffectsSuspended)
+				showPostEffectsMemory = showPostEffects;
+			postEffectsSuspended = true;
 			showPostEffects = false;
 			ShowFullbright("_color.png", true);
 		}
@@ -400,6 +403,7 @@ public class FullDemo : MonoBehaviour {
 		}
 		else if(Input.GetKeyUp(KeyCode.Q) || Input.GetKeyUp(KeyCode.D) || Input.GetKeyUp(KeyCode.S) || Input.GetKeyUp(KeyCode.G) || Input.GetKeyUp(KeyCode.B) || Input.GetKeyUp(KeyCode.H)) {
 			showPostEffects = showPostEffectsMemory;
+			postEffectsSuspended = false;
 			ResetShader();
 		}
 		else if(Input.GetKeyDown(KeyCode.F)) {
@@ -944,6 +948,7 @@ public class FullDemo : MonoBehaviour {
 		RenderTexture.active = null;
 		Destroy(rt);
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy(screenShot);
 		string filename = ScreenShotName();
 		System.IO.File.WriteAllBytes(filename, bytes);
 		camera.targetTexture = prev;
