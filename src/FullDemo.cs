@@ -803,8 +803,6 @@ public class FullDemo : MonoBehaviour {
 			
 			showAdvancedGUI = GUI.Toggle(new Rect(-2,rect2.y-20,69,17), showAdvancedGUI, "More...");
 			
-			Rect temp = rect2;
-			
 			bool prev = wireframe;
 			wireframe = GUI.Toggle(rect2, wireframe, "Wire");
 			if(prev != wireframe) {
@@ -818,7 +816,6 @@ public class FullDemo : MonoBehaviour {
 				setUntextured(lambert);
 			}
 			
-			prev = showSky;
 			rect2.x += rect2.width + 10;
 			showSky = GUI.Toggle(rect2, showSky, "Sky");
 			
