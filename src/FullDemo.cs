@@ -436,14 +436,14 @@ public class FullDemo : MonoBehaviour {
 		}
 	
 		if (Input.multiTouchEnabled && Input.touchCount == 2) {
-			float avgTouch0 = Input.GetTouch(0).position.x;
-			float avgTouch1 = Input.GetTouch(1).position.x;
+			float touchX0 = Input.GetTouch(0).position.x;
+			float touchX1 = Input.GetTouch(1).position.x;
 			
 			float deltaTouch0 = Input.GetTouch(0).deltaPosition.x;
 			float deltaTouch1 = Input.GetTouch(1).deltaPosition.x;
 			
 			if (deltaTouch0 != 0 && deltaTouch1 != 0) {
-				if (avgTouch0 > avgTouch1) {
+				if (touchX0 > touchX1) {
 					float temp = deltaTouch0;
 					deltaTouch0 = deltaTouch1;
 					deltaTouch1 = temp;
@@ -630,10 +630,10 @@ public class FullDemo : MonoBehaviour {
 				labelRect2.width = 83;
 				labelRect2.height = 16;
 				
-				float deltaY = centeringRect.y + 4;
+				float rowY = centeringRect.y + 4;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Field Of View");
 				fov = GUI.HorizontalSlider(new Rect(90, labelRect.y, 112, 12), fov, 30, 55);
@@ -658,10 +658,10 @@ public class FullDemo : MonoBehaviour {
 				contrastenhanceToggle = GUI.Toggle(centeringRect, contrastenhanceToggle, "RAW Sharpen");
 				centeringRect.y += 14;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 
 				GUI.Label(labelRect, "Amount");
 				sharpenAmount = GUI.HorizontalSlider(sliderRect, sharpenAmount, 0.0f, 1.0f);
@@ -674,30 +674,30 @@ public class FullDemo : MonoBehaviour {
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Aperture");
 				aperture = GUI.HorizontalSlider(sliderRect, aperture, 25, 50);
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Focal Length");
 				focalLength = GUI.HorizontalSlider(sliderRect, focalLength, 0, 10);
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Focal Size");
 				focalSize = GUI.HorizontalSlider(sliderRect, focalSize, 0, 2);
@@ -710,20 +710,20 @@ public class FullDemo : MonoBehaviour {
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Overexposure");
 				bloomIntensity = GUI.HorizontalSlider(sliderRect, bloomIntensity, 0, 1);
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "CCD Sensitity");
 				bloomThreshold = GUI.HorizontalSlider(sliderRect, bloomThreshold, 3, 4);
@@ -736,20 +736,20 @@ public class FullDemo : MonoBehaviour {
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Darkness");
 				darkness = GUI.HorizontalSlider(sliderRect, darkness, 0, 4);
 				
 				centeringRect.y += 12;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "Aberration");
 				aberration = GUI.HorizontalSlider(sliderRect, aberration, 0, 4);
@@ -762,10 +762,10 @@ public class FullDemo : MonoBehaviour {
 				
 				centeringRect.y += 14;
 				
-				deltaY = centeringRect.y + 8;
+				rowY = centeringRect.y + 8;
 				
-				sliderRect.y = deltaY;
-				labelRect.y = deltaY;
+				sliderRect.y = rowY;
+				labelRect.y = rowY;
 				
 				GUI.Label(labelRect, "ISO Level");
 				noiseLevel = GUI.HorizontalSlider(sliderRect, noiseLevel, 0, 0.125f);
